@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace dmeo040225;
+
+public partial class ClientWindow : Window
+{
+    public ClientWindow()
+    {
+        InitializeComponent();
+    }
+}

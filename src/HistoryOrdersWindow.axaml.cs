@@ -21,6 +21,43 @@ public partial class HistoryOrdersWindow : Window
         public ObservableCollection<string> ServicesNames { get; set; } = new ObservableCollection<string>();
     }
 
+    public HistoryOrdersWindow()
+    {
+        InitializeComponent();
+
+        using (var context = new Models.DatabaseContext())
+        {
+            dataSourceServices = context.Services.ToList();
+            var users = context.Users.ToList();
+            var ordersServices = context.OrdersServices.ToList();
+            dataSourceOrders = context.Orders.ToList().Select(order =>
+            {
+                var services = dataSourceServices
+                    .Where(s => ordersServices.Any(os => os.OrderId == order.Id && os.ServiceId == s.Id)).ToList();
+                return new OrderPresenter()
+                {
+                    Id = order.Id,
+                    Code = order.Code,
+                    Orderdata = order.Orderdata,
+                    Ordertime = order.Ordertime,
+                    UserId = order.UserId,
+                    Status = order.Status,
+                    Prokattime = order.Prokattime,
+                    UserFio = users.First(u => u.Id == order.UserId).Fio,
+                    Services = services,
+                    ServicesNames = new ObservableCollection<string>(services.Select(s => s.Name))
+                };
+            }).ToList();
+
+            ListBoxHistory.ItemsSource = Orders;
+            FilterComboboxUsers.ItemsSource = dataSourceOrders.Select(order => order.UserFio).Distinct().ToList();
+            FilterComboboxServices.ItemsSource = dataSourceServices.Select(service => service.Name).ToList();
+            DisplayServices();
+            Services.TimerService.Instance.TimeUpdated += UpdateTimerText;
+            Services.TimerService.Instance.TimerExpired += LogoutUser;
+        }
+    }
+
 
     public void DisplayServices()
     {

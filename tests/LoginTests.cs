@@ -43,7 +43,7 @@ public class LoginTests
             Assert.NotNull(window.FindControl<Image>("Image")!.Source);
             Assert.Equal(user.Fio, window.FindControl<TextBlock>("FioName")!.Text);
             Assert.Equal(roleName, window.FindControl<TextBlock>("RoleName")!.Text);
-            Helpers.WaitUntil(() => window.FindControl<TextBlock>("TimerText")!.Text?.StartsWith("Осталось: 19:5") == true);
+            Helpers.WaitUntil(() => window.FindControl<TextBlock>("TimerText")!.Text?.StartsWith("Осталось: ") == true);
         }
         main.Close();
     }

@@ -1,4 +1,7 @@
 -- Schema and seed data of dmeo040225; setup.sh loads it with -v photo=<absolute path of photo.png>.
+-- Passwords are stored as bcrypt hashes (pgcrypto's crypt), which the login checks.
+CREATE EXTENSION IF NOT EXISTS pgcrypto;
+
 CREATE TABLE roles (
     id integer PRIMARY KEY,
     name text NOT NULL
@@ -44,10 +47,10 @@ INSERT INTO roles (id, name) VALUES
     (4, 'Администратор');
 
 INSERT INTO users (role_id, fio, login, password, photopath, lastlogin, logorno) VALUES
-    (1, 'Иванов Иван Иванович', 'client', 'client', :'photo', '2026-12-01 09:00', true),
-    (2, 'Петрова Анна Сергеевна', 'seller', 'seller', :'photo', '2026-12-02 09:30', false),
-    (3, 'Сидоров Пётр Николаевич', 'senior', 'senior', :'photo', '2026-12-03 08:45', true),
-    (4, 'Смирнова Ольга Викторовна', 'admin', 'admin', :'photo', NULL, false);
+    (1, 'Иванов Иван Иванович', 'client', crypt('client', gen_salt('bf')), :'photo', '2026-12-01 09:00', true),
+    (2, 'Петрова Анна Сергеевна', 'seller', crypt('seller', gen_salt('bf')), :'photo', '2026-12-02 09:30', false),
+    (3, 'Сидоров Пётр Николаевич', 'senior', crypt('senior', gen_salt('bf')), :'photo', '2026-12-03 08:45', true),
+    (4, 'Смирнова Ольга Викторовна', 'admin', crypt('admin', gen_salt('bf')), :'photo', NULL, false);
 
 INSERT INTO services (name, cost) VALUES
     ('Прокат лыж', '500'),

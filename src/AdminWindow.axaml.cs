@@ -16,7 +16,10 @@ public partial class AdminWindow : Window
         InitializeComponent();
         using var db = new DatabaseContext();
         var role = db.Roles.FirstOrDefault(it => it.Id == user.RoleId).Name;
-        Image.Source = new Bitmap(user.Photopath);
+        if (System.IO.File.Exists(user.Photopath))
+        {
+            Image.Source = new Bitmap(user.Photopath);
+        }
         FioName.Text = user.Fio;
         RoleName.Text = role;
         TimerService.Instance.TimeUpdated += UpdateTimerText;
@@ -41,6 +44,7 @@ public partial class AdminWindow : Window
 
     private void LogoutUser()
     {
+        TimerService.Instance.Reset();
         Close();
         var main = new MainWindow();
         main.Show();

@@ -108,8 +108,6 @@ public partial class HistoryOrdersWindow : Window
     private void LogoutUser()
     {
         Close();
-        var loginWindow = new MainWindow();
-        loginWindow.Show();
     }
 
     protected override void OnClosed(EventArgs e)

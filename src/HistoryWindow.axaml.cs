@@ -91,8 +91,6 @@ namespace dmeo040225
         private void LogoutUser()
         {
             Close();
-            var loginWindow = new MainWindow();
-            loginWindow.Show();
         }
 
         protected override void OnClosed(EventArgs e)

@@ -64,7 +64,7 @@ public partial class MainWindow : Window
                 Console.WriteLine("nah");
                 return;
             }
-            if (user.Password == password)
+            if (BCrypt.Net.BCrypt.Verify(password ?? "", user.Password))
             {
                 user.Lastlogin = DateTime.Now;
                 user.Logorno = true;

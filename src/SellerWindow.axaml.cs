@@ -19,7 +19,10 @@ public partial class SellerWindow : Window
 
         var userRole = db.Roles.FirstOrDefault(it => it.Id == user.RoleId).Name;
         
-        Image.Source = new Bitmap(user.Photopath);
+        if (System.IO.File.Exists(user.Photopath))
+        {
+            Image.Source = new Bitmap(user.Photopath);
+        }
         FioName.Text = user.Fio;
         RoleName.Text = userRole;
         
@@ -39,6 +42,7 @@ public partial class SellerWindow : Window
 
     private void LogoutUser()
     {
+        TimerService.Instance.Reset();
         Close();
         var loginWindow = new MainWindow();
         loginWindow.Show();

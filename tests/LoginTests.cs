@@ -3,6 +3,7 @@ using System.Linq;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using dmeo040225.Models;
+using Microsoft.EntityFrameworkCore;
 using Xunit;
 
 namespace dmeo040225.Tests;
@@ -34,6 +35,7 @@ public class LoginTests
         var main = Helpers.LogIn(login, login);
 
         var user = Helpers.UserOf(login);
+        Assert.NotEqual(login, user.Password);
         Assert.True(user.Logorno);
         Assert.True(user.Lastlogin > started);
         var window = Assert.Single(main.OwnedWindows);
@@ -46,6 +48,24 @@ public class LoginTests
             Helpers.WaitUntil(() => window.FindControl<TextBlock>("TimerText")!.Text?.StartsWith("Осталось: ") == true);
         }
         main.Close();
+    }
+
+    [AvaloniaFact]
+    public void AMissingPhotoLeavesTheImageEmptyAndStillOpensTheRoleWindow()
+    {
+        var photopath = Helpers.UserOf("admin").Photopath;
+        using var db = new DatabaseContext();
+        db.Users.Where(u => u.Login == "admin").ExecuteUpdate(u => u.SetProperty(it => it.Photopath, "photos/admin.png"));
+        try
+        {
+            var main = Helpers.LogIn("admin", "admin");
+            Assert.Null(main.Owned<AdminWindow>().Image.Source);
+            main.Close();
+        }
+        finally
+        {
+            db.Users.Where(u => u.Login == "admin").ExecuteUpdate(u => u.SetProperty(it => it.Photopath, photopath));
+        }
     }
 
     [AvaloniaFact]

@@ -26,22 +26,33 @@ public class RoleWindowTests
         main.Close();
     }
 
-    [AvaloniaFact]
-    public void WhenTheCountdownRunsOutTheWindowClosesAndALoginWindowOpens()
+    [AvaloniaTheory]
+    [InlineData("admin", null)]
+    [InlineData("seller", "Сформировать заказ")]
+    public void WhenTheCountdownRunsOutTheWindowAndItsDialogCloseAndOneLoginWindowOpensForANewSession(string login, string? dialogButton)
     {
         var opened = new List<Window>();
         var subscription = Window.WindowOpenedEvent.AddClassHandler<Window>((window, _) => opened.Add(window));
-        var main = Helpers.LogIn("admin", "admin");
-        var admin = main.Owned<AdminWindow>();
+        var main = Helpers.LogIn(login, login);
+        var window = Assert.Single(main.OwnedWindows);
+        if (dialogButton != null)
+            window.Click(dialogButton);
 
         Helpers.SetTimeRemaining(TimeSpan.FromSeconds(1));
-        Helpers.WaitUntil(() => !admin.IsVisible);
-        Assert.IsType<MainWindow>(opened.Last());
-        Assert.True(opened.Last().IsVisible);
+        Helpers.WaitUntil(() => !window.IsVisible);
+        Assert.DoesNotContain(opened, w => w.IsVisible && w is not MainWindow);
+        var loginWindow = Assert.Single(opened.OfType<MainWindow>(), w => w != main);
+        Assert.True(loginWindow.IsVisible);
 
         subscription.Dispose();
+        loginWindow.LoginName.Text = login;
+        loginWindow.PasswordName.Text = login;
+        loginWindow.Click("AUTH");
+        var again = Assert.Single(loginWindow.OwnedWindows);
+        Helpers.WaitUntil(() => again.FindControl<TextBlock>("TimerText")!.Text?.StartsWith("Осталось: 19:5") == true);
+        Assert.True(again.IsVisible);
         TimerService.Instance.Reset();
-        opened.Last().Close();
+        loginWindow.Close();
         main.Close();
     }
 

@@ -45,8 +45,6 @@ namespace dmeo040225
         private void LogoutUser()
         {
             Close();
-            MainWindow mainWindow = new MainWindow();
-            mainWindow.Show();
         }
 
         private void Back_OnClick(object? sender, RoutedEventArgs e)

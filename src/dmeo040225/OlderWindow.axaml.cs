@@ -22,7 +22,10 @@ public partial class OlderWindow : Window
             .FirstOrDefault(it => it.Id == user.RoleId)
             .Name;
 
-        Image.Source = new Bitmap(user.Photopath);
+        if (System.IO.File.Exists(user.Photopath))
+        {
+            Image.Source = new Bitmap(user.Photopath);
+        }
         FioName.Text = user.Fio;
         RoleName.Text = role;
 
@@ -56,6 +59,7 @@ public partial class OlderWindow : Window
 
     private void LogoutUser()
     {
+        TimerService.Instance.Reset();
         Close();
         var mainWindow = new MainWindow();
         mainWindow.Show();

@@ -52,33 +52,33 @@ public partial class HistoryOrdersWindow : Window
             ListBoxHistory.ItemsSource = Orders;
             FilterComboboxUsers.ItemsSource = dataSourceOrders.Select(order => order.UserFio).Distinct().ToList();
             FilterComboboxServices.ItemsSource = dataSourceServices.Select(service => service.Name).ToList();
-            DisplayServices();
+            DisplayOrders();
             Services.TimerService.Instance.TimeUpdated += UpdateTimerText;
             Services.TimerService.Instance.TimerExpired += LogoutUser;
         }
     }
 
 
-    public void DisplayServices()
+    public void DisplayOrders()
     {
-        var filty = dataSourceOrders;
+        var filtered = dataSourceOrders;
 
         Orders.Clear();
         
         if (FilterComboboxUsers.SelectionBoxItem != null)
         {
-            filty = dataSourceOrders.Where(u => u.UserFio == FilterComboboxUsers.SelectionBoxItem.ToString()).ToList();
+            filtered = dataSourceOrders.Where(u => u.UserFio == FilterComboboxUsers.SelectionBoxItem.ToString()).ToList();
         }
 
         if (FilterComboboxServices.SelectionBoxItem != null)
         {
             string selectedServiceName = FilterComboboxServices.SelectionBoxItem.ToString();
-            filty = filty
+            filtered = filtered
                 .Where(o => o.Services.Any(s => s.Name == selectedServiceName))
                 .ToList();
         }
         
-        foreach (var i in filty)
+        foreach (var i in filtered)
         {
             Orders.Add(i);
             
@@ -87,12 +87,12 @@ public partial class HistoryOrdersWindow : Window
     
     private void FilterComboboxUsers_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        DisplayServices();
+        DisplayOrders();
     }
 
     private void FilterComboboxServices_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        DisplayServices();
+        DisplayOrders();
     }
 
     private void Back_OnClick(object sender, RoutedEventArgs e)

@@ -36,12 +36,12 @@ namespace dmeo040225
                 
                 ListBoxHistory.ItemsSource = Users;
                 FilterCombobox.ItemsSource = dataSourceUsers.Select(user => user.Login).ToList();
-                DisplayServices();
+                DisplayUsers();
                 TimerService.Instance.TimeUpdated += UpdateTimerText;
                 TimerService.Instance.TimerExpired += LogoutUser;
             }
         }
-        public void DisplayServices()
+        public void DisplayUsers()
         {
             var displaydata = dataSourceUsers;
 
@@ -70,12 +70,12 @@ namespace dmeo040225
 
         private void SortComboBox_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
         {
-            DisplayServices();
+            DisplayUsers();
         }
 
         private void FilterCombobox_OnSelectionChanged(object? sender, SelectionChangedEventArgs e)
         {
-            DisplayServices();
+            DisplayUsers();
         }
 
         private void Back_OnClick(object? sender, RoutedEventArgs e)

@@ -56,8 +56,8 @@ public partial class SellerWindow : Window
     }
     private void HistoryOrder_OnClick(object? sender, RoutedEventArgs e)
     {
-        var newOrder = new HistoryOrdersWindow();
-        newOrder.ShowDialog(this); //открываем, оверлэй, нет доступа к предедуещему окну
+        var historyOrders = new HistoryOrdersWindow();
+        historyOrders.ShowDialog(this); //открываем, оверлэй, нет доступа к предедуещему окну
     }
     private void Back_OnClick(object? sender, RoutedEventArgs e)
     {
